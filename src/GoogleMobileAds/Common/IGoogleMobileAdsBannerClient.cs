@@ -1,0 +1,25 @@
+using GoogleMobileAds.Api;
+
+namespace GoogleMobileAds.Common
+{
+	/// <summary>
+	/// Platform side of a banner: create it, load a request, then show, hide or destroy it.
+	/// </summary>
+	internal interface IGoogleMobileAdsBannerClient
+	{
+		
+		void CreateBannerView (string adUnitId, AdSize adSize, AdPosition position);
+
+		
+		void LoadAd (AdRequest request);
+
+		
+		void ShowBannerView ();
+
+		
+		void HideBannerView ();
+
+		
+		void DestroyBannerView ();
+	}
+}
