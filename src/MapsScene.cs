@@ -43,15 +43,17 @@ public class MapsScene : MonoBehaviour {
 		// idle.
 		if (vector != 0f) {
 			GameObject[] screens = GameObject.FindGameObjectsWithTag("mapscreen");
+			// Each screen starts from the same remaining distance, so all move the same step and
+			// the distance drops by 0.1 once per step.
+			float left = vector;
 			foreach (GameObject screen in screens) {
+				vector = left;
 				if (vector < 0f) {
 					screen.transform.Translate(-0.1f, 0f, 0f);
-					// The remaining distance drops by 0.1 for each screen moved, not once per
-					// step, so more screens finish the slide sooner.
 					vector += 0.1f;
-					// Clamped to zero so rounding cannot leave a tiny leftover that keeps the
-					// slide going.
-					if (vector > 0f) {
+					// A leftover under half a step is rounding, clamped to zero so that it
+					// cannot keep the slide going.
+					if (vector > -0.05f) {
 						vector = 0f;
 					}
 				}
@@ -59,7 +61,7 @@ public class MapsScene : MonoBehaviour {
 				if (vector > 0f) {
 					screen.transform.Translate(0.1f, 0f, 0f);
 					vector -= 0.1f;
-					if (vector < 0f) {
+					if (vector < 0.05f) {
 						vector = 0f;
 					}
 				}
