@@ -88,6 +88,7 @@ public class GameLogic : MonoBehaviour
 	
 	void eventsCallbacks(string ev)
 	{
+		if (ev == "finish" && !finish && audio != null) audio.PlayOneShot(finishsound);
 		if (ev == "finish") { finish = true; }
 	}
 	
