@@ -1,6 +1,10 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -8,6 +12,12 @@ using Xunit;
 // game's start (MainScene) with no PlayerPrefs.
 public class GameTests {
 	StringWriter output = new StringWriter();
+
+	static GameTests() {
+		// Nothing listens there: the leaderboard gets a transport error unless a test points it
+		// at the stand-in.
+		HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:1");
+	}
 
 	public GameTests() {
 		File.Delete(PlayerPrefs.file);
@@ -189,6 +199,7 @@ public class GameTests {
 		Assert.Equal(z, car.transform.position.z);
 		Assert.Equal(distance, gui.distance);
 		Assert.Equal(1, Count("sound: carstop"));
+		Assert.Contains("The leaderboard could not be loaded", Get<GUIText>("GUI").text);
 		Run("key Escape");
 		Assert.Equal("MainScene", Application.loadedLevelName);
 	}
@@ -210,5 +221,26 @@ public class GameTests {
 		Assert.Same(manager, GameObject.Find("SoundsManager"));
 		Assert.Single(Engine.objects, g => g.name == "SoundsManager");
 		Assert.Equal(music, Count("music:"));
+	}
+
+	[Fact]
+	public void FinishSendsTheScoreAndShowsTheBoard() {
+		TcpListener server = LeaderboardServer.Start(0);
+		HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port);
+		try {
+			foreach (int score in new[] { 50, 80 }) {
+				Host.Start();
+				Car car = Go();
+				Get<GameGUI>("GUI").distance = score;
+				car.broadcastAll("eventsCallbacks", "finish");
+				Frames(2);
+			}
+			ArrayList rows = Get<GameLeaderboard>("GUI").xmlData;
+			Assert.Equal(new[] { "80", "50" }, rows.Cast<ArrayList>().Select(row => (string)row[2]));
+			Assert.Contains("1. Player 80 (you)\n2. Player 50 (you)", Get<GUIText>("GUI").text);
+		} finally {
+			HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:1");
+			server.Stop();
+		}
 	}
 }
