@@ -13,11 +13,13 @@ public class GameGUI : MonoBehaviour {
 	public string nick = "Player";
 
 	private GUIText text;
+	private GameLeaderboard leaderboard;
 	private string board = "";
 	private bool finished = false;
 
 	void Start () {
 		text = gameObject.GetComponent("GUIText") as GUIText;
+		leaderboard = gameObject.GetComponent("GameLeaderboard") as GameLeaderboard;
 	}
 
 	void Update () {
@@ -33,12 +35,10 @@ public class GameGUI : MonoBehaviour {
 		// The score is sent once, though a later crash sends "finish" again.
 		if (ev == "finish" && !finished) {
 			finished = true;
-			GameLeaderboard leaderboard = gameObject.GetComponent("GameLeaderboard") as GameLeaderboard;
 			StartCoroutine(leaderboard.sendScore(GAME_NAME, PlayerPrefs.GetString("map"), nick, "" + (int)distance));
 		}
 
 		if (ev == "leaderboard_loaded") {
-			GameLeaderboard leaderboard = gameObject.GetComponent("GameLeaderboard") as GameLeaderboard;
 			board = "\nLeaderboard";
 			// order, nick, score, my
 			foreach (ArrayList row in leaderboard.xmlData) {
