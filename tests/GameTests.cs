@@ -97,7 +97,7 @@ public class GameTests {
 		Run("click buttonYes");
 		Assert.Null(GameObject.Find("buttonYes"));
 		Assert.Contains("URL opened: market://details?id=", output.ToString());
-		PlayerPrefs.SetInt("ratecounter", -1);
+		Assert.Equal(-1, PlayerPrefs.GetInt("ratecounter"));
 		Host.Start();
 		Assert.Null(GameObject.Find("rateapp"));
 		Assert.Equal(-1, PlayerPrefs.GetInt("ratecounter"));
