@@ -42,7 +42,7 @@ public static class Host {
 		switch (words[0]) {
 			case "click":
 				// A second of frames: the button's pulse, then what it starts, such as a slide.
-				GameObject.Find(argument).BroadcastMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
+				Press(argument);
 				Frames(50);
 				break;
 			case "key":
@@ -65,7 +65,11 @@ public static class Host {
 		}
 	}
 
-	static void Frames(int count) {
+	public static void Press(string button) {
+		GameObject.Find(button).BroadcastMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
+	}
+
+	public static void Frames(int count) {
 		for (int i = 0; i < count && !Engine.quit; i++) Engine.Frame();
 	}
 

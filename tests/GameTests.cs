@@ -29,14 +29,6 @@ public class GameTests {
 		foreach (string command in commands) Host.Run(command);
 	}
 
-	static void Frames(int count) {
-		for (int i = 0; i < count; i++) Engine.Frame();
-	}
-
-	static void Press(string button) {
-		GameObject.Find(button).BroadcastMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
-	}
-
 	static T Get<T>(string name) where T : Component {
 		return GameObject.Find(name).GetComponent(typeof(T).Name) as T;
 	}
@@ -53,7 +45,7 @@ public class GameTests {
 	static Car Go() {
 		Run("click buttonOk");
 		GameObject.Find("MapsScene").BroadcastMessage("buttonsCallbacks", "button_go_maps_scene", SendMessageOptions.DontRequireReceiver);
-		Frames(1);
+		Host.Frames(1);
 		return GameObject.FindGameObjectWithTag("car").GetComponent("Car") as Car;
 	}
 
@@ -105,11 +97,11 @@ public class GameTests {
 
 	[Fact]
 	public void ButtonPulsesAndReportsOncePerPulse() {
-		Press("buttonNext");
-		Frames(5);
+		Host.Press("buttonNext");
+		Host.Frames(5);
 		Assert.True(GameObject.Find("buttonNext").transform.localScale.x > 1.005f);
-		Press("buttonNext");
-		Frames(20);
+		Host.Press("buttonNext");
+		Host.Frames(20);
 		Assert.Equal(1f, GameObject.Find("buttonNext").transform.localScale.x, 2);
 		Assert.Equal("Prefabs/cars/Car02_low", PlayerPrefs.GetString("model"));
 	}
@@ -120,10 +112,10 @@ public class GameTests {
 		Assert.Equal(new float[] { 0, 3, 6 }, Screens());
 		Run("click button_next_car_scene", "click button_next_car_scene", "click button_next_car_scene");
 		Assert.Equal(new float[] { -6, -3, 0 }, Screens());
-		Press("button_previus_car_scene");
-		Frames(10);
-		Press("button_previus_car_scene");
-		Frames(50);
+		Host.Press("button_previus_car_scene");
+		Host.Frames(10);
+		Host.Press("button_previus_car_scene");
+		Host.Frames(50);
 		Assert.Equal(new float[] { -3, 0, 3 }, Screens());
 		Run("key Escape");
 		Assert.Equal("MainScene", Application.loadedLevelName);
@@ -137,7 +129,7 @@ public class GameTests {
 		GameObject.Find("MapsScene").BroadcastMessage("buttonsCallbacks", "button_go_maps_scene", SendMessageOptions.DontRequireReceiver);
 		Assert.True(Get<GUIText>("Loading").enabled);
 		Assert.Equal("2", PlayerPrefs.GetString("map"));
-		Frames(1);
+		Host.Frames(1);
 		Assert.Equal("Map2Scene", Application.loadedLevelName);
 		Assert.Equal("musicMap2", Get<AudioSource>("SoundsManager").clip.name);
 	}
@@ -162,7 +154,7 @@ public class GameTests {
 		block.transform.position = new Vector3(0.75f, 0.025f, car.transform.position.z - 20);
 		Transform train = GameObject.Find("Train").transform;
 		train.position = new Vector3(-4, 0, car.transform.position.z + 79.9f);
-		Frames(30);
+		Host.Frames(30);
 		Assert.True(block.transform.position.z > car.transform.position.z + 70);
 		Assert.InRange(train.position.z - car.transform.position.z, -45f, -30f);
 	}
@@ -233,7 +225,7 @@ public class GameTests {
 				Car car = Go();
 				Get<GameGUI>("GUI").distance = score;
 				car.broadcastAll("eventsCallbacks", "finish");
-				Frames(2);
+				Host.Frames(2);
 			}
 			ArrayList rows = Get<GameLeaderboard>("GUI").xmlData;
 			Assert.Equal(new[] { "80", "50" }, rows.Cast<ArrayList>().Select(row => (string)row[2]));
