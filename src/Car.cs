@@ -91,12 +91,13 @@ public class Car : MonoBehaviour {
 
 	void rotation(){
 		// rotation.y is a quaternion component, so only its sign is used. The car turns back
-		// toward straight at 100 degrees per second.
+		// toward straight at 100 degrees per second, and the last step stops at straight.
+		float step = Mathf.Min(Time.deltaTime * 100, Quaternion.Angle(transform.rotation, Quaternion.identity));
 		if(transform.rotation.y < 0) {
-			transform.Rotate(Vector3.up * Time.deltaTime * 100, Space.Self);
+			transform.Rotate(Vector3.up * step, Space.Self);
 		}
-		if(transform.rotation.y > 0) {
-			transform.Rotate(Vector3.up * Time.deltaTime * -100, Space.Self);
+		else if(transform.rotation.y > 0) {
+			transform.Rotate(Vector3.up * -step, Space.Self);
 		}
 	}
 }

@@ -57,6 +57,12 @@ public struct Quaternion {
 		return v + t * q.w + Cross(u, t);
 	}
 
+	// The angle in degrees that turns a into b.
+	public static float Angle(Quaternion a, Quaternion b) {
+		double dot = Math.Min(Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w), 1);
+		return (float)(Math.Acos(dot) * 360 / Math.PI);
+	}
+
 	static Vector3 Cross(Vector3 a, Vector3 b) {
 		return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 	}
@@ -211,6 +217,10 @@ public struct Touch {
 
 public static class Time {
 	public static float deltaTime { get { return Engine.frameTime; } }
+}
+
+public static class Mathf {
+	public static float Min(float a, float b) { return Math.Min(a, b); }
 }
 
 public static class Screen {
