@@ -78,7 +78,7 @@ public class GameLogic : MonoBehaviour
 	    if (light != null) light.transform.position = new Vector3(car.transform.position.x, light.transform.position.y, car.transform.position.z);
 		// The camera keeps its starting X and follows the car only in Y and Z, so lane changes do
 		// not move it sideways.
-		Vector3 localCameraOffsetV3 = new Vector3(0, car.transform.position.y + cameraOffset.y, car.transform.position.z + cameraOffset.z );
+		Vector3 localCameraOffsetV3 = new Vector3(cameraOffset.x, car.transform.position.y + cameraOffset.y, car.transform.position.z + cameraOffset.z );
 		Camera.main.transform.position = localCameraOffsetV3;
 	}
 	
