@@ -3,12 +3,12 @@ using UnityEngine;
 public class Button : MonoBehaviour {
 	private bool scaleIn = false;
 	private bool scaleOut = false;
-	private float normanScale= 1.0f;
+	private float normalScale= 1.0f;
 
 	// Use this for initialization
 	void Start () {
 		// The rest size comes from x only, so the pulse assumes uniform scale.
-		normanScale = transform.localScale.x;
+		normalScale = transform.localScale.x;
 	}
 	
 	// Update is called once per frame
@@ -34,7 +34,7 @@ public class Button : MonoBehaviour {
 		if(scaleOut){
 			// From a rest scale of 1.0, x grows 1.007, 1.014, 1.021, then passes 1.02 and starts
 			// shrinking.
-			if(transform.localScale.x <= normanScale+0.02f){
+			if(transform.localScale.x <= normalScale+0.02f){
 				transform.localScale = new Vector3(transform.localScale.x+step,transform.localScale.y+step,transform.localScale.z+step);
 			}
 			else{
@@ -44,7 +44,7 @@ public class Button : MonoBehaviour {
 		}
 
 		if(scaleIn){
-			if(transform.localScale.x > normanScale){
+			if(transform.localScale.x > normalScale){
 				transform.localScale = new Vector3(transform.localScale.x-step,transform.localScale.y-step,transform.localScale.z-step);
 			}
 			else{
