@@ -50,11 +50,11 @@ public class GameLeaderboard : MonoBehaviour {
 		xmlData.Clear();
 		
         foreach (XmlNode node in nodes) {
-			ArrayList task = new ArrayList();		
-			task.Add(node.SelectSingleNode("order").InnerText);
-			task.Add(node.SelectSingleNode("nick").InnerText);
-			task.Add(node.SelectSingleNode("score").InnerText);
-			task.Add(node.SelectSingleNode("my").InnerText);
+			ArrayList row = new ArrayList();		
+			row.Add(node.SelectSingleNode("order").InnerText);
+			row.Add(node.SelectSingleNode("nick").InnerText);
+			row.Add(node.SelectSingleNode("score").InnerText);
+			row.Add(node.SelectSingleNode("my").InnerText);
 			string cn = node.SelectSingleNode("cn").InnerText;
 			Texture2D flag = null;
 			// Any country code containing "none" gets a null flag; an unknown code also yields
@@ -62,8 +62,8 @@ public class GameLeaderboard : MonoBehaviour {
 			if (!cn.Contains("none")) {
 				flag = (Texture2D)Resources.Load("Images/flags/"+ cn, typeof(Texture2D));
 			}
-			task.Add(flag);
-			xmlData.Add(task);	
+			row.Add(flag);
+			xmlData.Add(row);	
         }
 		broadcastAll("eventsCallbacks", "leaderboard_loaded");
 	}	
